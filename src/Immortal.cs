@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+public class Immortal : MonoBehaviour {
+	public static Immortal instance = null;
+	[SerializeField]
+	private AudioMixer _audioMixed;
+	private float unmute = 0;
+	private float mute = -80;
+	private string sound = "isSound";
+	void OnEnable () {
+		_audioMixed.SetFloat (sound, 0);
+
+		instance = this;   
+		
+		DontDestroyOnLoad(gameObject);
+	}
+	public void MuteSound(){
+		_audioMixed.SetFloat (sound, mute);
+	}
+
+	public void UnmuteSound(){
+		_audioMixed.SetFloat (sound, unmute);
+	}
+}
