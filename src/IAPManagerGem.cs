@@ -43,7 +43,7 @@ public class IAPManagerGem : MonoBehaviour, IStoreListener
 		arrayPriceText [2].text = GameSetting.localPriceArray [2];
 		arrayPriceText [3].text = GameSetting.localPriceArray [6];
 		arrayPriceText [4].text = GameSetting.localPriceArray [7];
-		arrayPriceText [5].text = GameSetting.localPriceArray [7];
+		arrayPriceText [5].text = GameSetting.localPriceArray [8];
 	}
 
 	void OnEnable()

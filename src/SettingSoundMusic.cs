@@ -1,0 +1,3 @@
+public class SettingSoundMusic {
+	public static float volumSound = 1;
+}

@@ -1,0 +1,3 @@
+public class TutorialUpgrade {
+	public static bool isTutorial;
+}
