@@ -215,11 +215,6 @@ namespace UnityEngine
 
 		public static Vector3 zero => new Vector3 (0, 0, 0);
 		public static Vector3 one => new Vector3 (1, 1, 1);
-
-		public override string ToString ()
-		{
-			return "(" + x + ", " + y + ", " + z + ")";
-		}
 	}
 
 	// The frames of the engine: Start first, then the work that earlier frames left for later (a coroutine's
