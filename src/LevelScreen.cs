@@ -50,7 +50,7 @@ public class LevelScreen : MonoBehaviour {
 			lockUpgrade.SetActive (false);
 			buttonUpgrade.SetActive (true);
 		} else {
-			lockUpgrade.SetActive (false);
+			lockUpgrade.SetActive (true);
 			buttonUpgrade.SetActive (false);
 		}
 

@@ -232,6 +232,7 @@ public class LevelScreenTests : SceneTest
 		var scene = new Scene (1, 0);
 		Assert.Equal (3, StepShown (scene));
 		Assert.False (scene.levelScreen.buttonUpgrade.activeSelf);
+		Assert.True (scene.levelScreen.lockUpgrade.activeSelf);
 	}
 
 	[Fact]
@@ -241,6 +242,7 @@ public class LevelScreenTests : SceneTest
 		var scene = new Scene (5, 0);
 		Assert.Equal (4, StepShown (scene));
 		Assert.True (scene.levelScreen.buttonUpgrade.activeSelf);
+		Assert.False (scene.levelScreen.lockUpgrade.activeSelf);
 		scene.Click ("LevelScreen/Play");
 		Assert.Equal (-1, SceneManager.loadedScene);
 		Assert.Null (scene.map.transform.FindChild ("Loading(Clone)"));
