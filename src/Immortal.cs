@@ -9,7 +9,7 @@ public class Immortal : MonoBehaviour {
 	private float mute = -80;
 	private string sound = "isSound";
 	void OnEnable () {
-		_audioMixed.SetFloat (sound, 0);
+		_audioMixed.SetFloat (sound, unmute);
 
 		instance = this;   
 		
