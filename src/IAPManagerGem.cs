@@ -82,9 +82,8 @@ public class IAPManagerGem : MonoBehaviour, IStoreListener
 
 	public void buyIAPs (string name){
 		SoundManager.instance.SoundButtonClick ();
-		GameObject ObjectBuy = EventSystem.current.currentSelectedGameObject;
 
-		switch (ObjectBuy.name) {
+		switch (EventSystem.current.currentSelectedGameObject.name) {
 		case "5Gems":
 			BuyProductID("com.cook.cookinggamesmarch.5gems");
 			break;
