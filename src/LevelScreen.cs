@@ -143,11 +143,11 @@ public class LevelScreen : MonoBehaviour {
 
 	public void loadingDay(Transform transform,int timeAnimation,int nextScene){
 		StartCoroutine (LoadNewScene(timeAnimation, nextScene));
-		GameObject a = Instantiate (Resources.Load ("Loading") as GameObject);
-		a.transform.SetParent (transform);
-		a.transform.localPosition = Vector3.zero;
-		a.transform.localScale = Vector3.one;
-		a.transform.FindChild ("Animlogo").GetComponent<LoadingAnimation> ().Animation ();
+		GameObject loadingScreen = Instantiate (Resources.Load ("Loading") as GameObject);
+		loadingScreen.transform.SetParent (transform);
+		loadingScreen.transform.localPosition = Vector3.zero;
+		loadingScreen.transform.localScale = Vector3.one;
+		loadingScreen.transform.FindChild ("Animlogo").GetComponent<LoadingAnimation> ().Animation ();
 	}
 
 	public void Play(){
@@ -179,21 +179,21 @@ public class LevelScreen : MonoBehaviour {
 		yield return new WaitForSeconds (0.5f);
 		star [0].GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Star/star-level");
 		LeanTween.scale (star [0], new Vector3(1.5f,1.5f,1f), 0.2f).setOnComplete(()=>{
-			LeanTween.scale (star [0], new Vector3(1f,1f,1f), 0.15f);
+			LeanTween.scale (star [0], Vector3.one, 0.15f);
 		});
 	}
 	IEnumerator star2(){
 		yield return new WaitForSeconds (0.85f);
 		star [1].GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Star/star-level");
 		LeanTween.scale (star [1], new Vector3(1.5f,1.5f,1f), 0.2f).setOnComplete(()=>{
-			LeanTween.scale (star [1], new Vector3(1f,1f,1f), 0.15f);
+			LeanTween.scale (star [1], Vector3.one, 0.15f);
 		});
 	}
 	IEnumerator star3(){
 		yield return new WaitForSeconds (1.2f);
 		star [2].GetComponent<Image> ().sprite = Resources.Load<Sprite> ("Star/star-level");
 		LeanTween.scale (star [2], new Vector3(1.5f,1.5f,1f), 0.2f).setOnComplete(()=>{
-			LeanTween.scale (star [2], new Vector3(1f,1f,1f), 0.15f);
+			LeanTween.scale (star [2], Vector3.one, 0.15f);
 		});
 	}
 
